@@ -110,18 +110,24 @@ public class JobTests
         Play.Do("tilt 0.21");
         Run(1 / 60.0);
         Assert.Equal(343.2, wheel.eulerAngles.z, 0.01);
+        Play.Do("tilt 0.207");
+        Run(1 / 60.0);
+        Assert.Equal(343.2, wheel.eulerAngles.z, 0.01);
+        Play.Do("tilt 0.2");
+        Run(1 / 60.0);
+        Assert.Equal(344, wheel.eulerAngles.z, 0.01);
     }
 
     [Fact]
     public void Finish_SpawnsTheLineCompletesOnceAndShowsThePanelWhenTheTruckStops()
     {
         PlayerPrefs.SetInt("un_lock", 1);
-        var manager = Level(1);
+        var manager = Level(2);
         var truck = Truck;
         Play.Do("press acclerator_dwn");
 
         while (Play.Spawned("finishLine") == 0) Run(1 / 60.0);
-        Assert.InRange(truck.distance_slider.value, 1800, 1810);
+        Assert.InRange(truck.distance_slider.value, 2800, 2810);
         Assert.Equal(truck.transform.position.z - truck.speed, truck.distance_slider.value, 0.1);
         while (!truck.gamecompleat) Run(1 / 60.0);
         Assert.Equal(2, PlayerPrefs.GetInt("un_lock"));
@@ -132,17 +138,21 @@ public class JobTests
         Run(0.2);
         Assert.True(manager.panal_compleate.activeSelf);
         Assert.False(truck.enabled);
-        Assert.False(manager.broken_glass.activeSelf);
+        Assert.False(truck.gameover || manager.broken_glass.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt("un_lock"));
         Assert.Equal(1, Play.Spawned("finishLine"));
     }
 
     [Fact]
-    public void Finish_BelowTheUnlockedLevelUnlocksNothing()
+    public void Finish_UnlocksOnlyAtOrPastTheUnlockedLevel()
     {
         PlayerPrefs.SetInt("un_lock", 3);
-        Level(2).levelCompleat();
+        var manager = Level(2);
+        manager.levelCompleat();
+        Assert.Equal(3, PlayerPrefs.GetInt("un_lock"));
 
+        PlayerPrefs.SetInt("un_lock", 2);
+        manager.levelCompleat();
         Assert.Equal(3, PlayerPrefs.GetInt("un_lock"));
     }
 
@@ -172,13 +182,14 @@ public class JobTests
 
     [Theory]
     [InlineData(1, 3)]
-    [InlineData(3, 4)]
-    public void Spawns_TrafficMoreOftenFromLevel3(int level, int spawned)
+    [InlineData(3, 2)]
+    public void Spawns_TrafficAtLowSpeedEvery3s_From2sFromLevel3(int level, double seconds)
     {
         Level(level);
-        Run(4.15);
-
-        Assert.Equal(spawned, Play.Spawned("trafic"));
+        Run(seconds - 0.05);
+        Assert.Equal(2, Play.Spawned("trafic"));
+        Run(0.15);
+        Assert.Equal(3, Play.Spawned("trafic"));
     }
 
     [Fact]

@@ -128,13 +128,14 @@ public static class Play
         var manager = GameObject.Find("Game manager").GetComponent<Gamemanager>();
         var truck = GameObject.Find("truck").GetComponent<CarAI>();
         var sound = manager.GetComponent<AudioSource>();
-        var panels = new[] { ("gameplay", manager.gamPlay_panal), ("pause", manager.panal_pause), ("failed", manager.Panal_levelfaild), ("complete", manager.panal_compleate) }
+        var panels = new[] { ("gameplay", manager.gamPlay_panal), ("pause", manager.panal_pause), ("failed", manager.Panal_levelfaild), ("complete", manager.panal_compleate), ("broken glass", manager.broken_glass) }
             .Where(p => p.Item2.activeSelf).Select(p => p.Item1).ToList();
         if (manager.loading_img.activeSelf) panels.Add($"loading {manager.loadingBar.value:0%}");
         int body = Array.FindIndex(manager.truckBody, b => b.activeSelf) + 1;
         return $"level: dial {truck.acclaration_12.text} | distance {truck.distance_slider.value:0}/{truck.distance_slider.maxValue:0}"
             + $" | score {manager.ScoreText.text} | panels {string.Join(",", panels)} | timeScale {Time.timeScale}"
             + $" | pitch {sound.pitch:0.00} volume {sound.volume:0.0} | body {(body > 0 ? body.ToString() : "none")}"
+            + $" | truck x {truck.transform.position.x:0.00} wheel {truck.steering[truck.sA].transform.eulerAngles.z:0}"
             + $" | spawned trafic {Spawned("trafic")} coin {Spawned("coin")} bomb {Spawned("Bomb")} finish {Spawned("finishLine")}"
             + $" | saved level {PlayerPrefs.GetInt("level")} un_lock {PlayerPrefs.GetInt("un_lock")} totalScore {PlayerPrefs.GetInt("totalScore")}";
     }
