@@ -104,18 +104,13 @@ public class JobTests
         Assert.Equal(344, wheel.eulerAngles.z, 0.01);
         Assert.Equal(0, truck.steering[0].transform.eulerAngles.z);
 
-        Play.Do("tilt 0.204");
-        Run(1 / 60.0);
-        Assert.Equal(344, wheel.eulerAngles.z, 0.01);
-        Play.Do("tilt 0.21");
-        Run(1 / 60.0);
-        Assert.Equal(343.2, wheel.eulerAngles.z, 0.01);
-        Play.Do("tilt 0.207");
-        Run(1 / 60.0);
-        Assert.Equal(343.2, wheel.eulerAngles.z, 0.01);
-        Play.Do("tilt 0.2");
-        Run(1 / 60.0);
-        Assert.Equal(344, wheel.eulerAngles.z, 0.01);
+        // Each step: the tilt, then the wheel's angle after one frame.
+        foreach (var (tilt, angle) in new[] { ("0.204", 344), ("0.21", 343.2), ("0.207", 343.2), ("0.2", 344) })
+        {
+            Play.Do("tilt " + tilt);
+            Run(1 / 60.0);
+            Assert.Equal(angle, wheel.eulerAngles.z, 0.01);
+        }
     }
 
     [Fact]
