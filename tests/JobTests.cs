@@ -168,7 +168,7 @@ public class JobTests
         Play.Do("lane 2 free");
         Run(11.8);
         Assert.Equal(1, Play.Spawned("Bomb"));
-        var trafic = Engine.objects.Where(o => o.name.StartsWith("trafic") && o.name.EndsWith("(Clone)")).Skip(before).ToList();
+        var trafic = Play.Copies("trafic").Skip(before).ToList();
         Assert.NotEmpty(trafic);
         Assert.All(trafic, car => Assert.Equal(truck.target[2].position.x, car.transform.position.x));
         Run(0.3);

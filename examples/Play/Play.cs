@@ -140,7 +140,9 @@ public static class Play
             + $" | saved level {PlayerPrefs.GetInt("level")} un_lock {PlayerPrefs.GetInt("un_lock")} totalScore {PlayerPrefs.GetInt("totalScore")}";
     }
 
-    public static int Spawned(string template) => Engine.objects.Count(o => o.name.StartsWith(template) && o.name.EndsWith("(Clone)"));
+    public static GameObject[] Copies(string template) => Engine.objects.Where(o => o.name.StartsWith(template) && o.name.EndsWith("(Clone)")).ToArray();
+
+    public static int Spawned(string template) => Copies(template).Length;
 
     static GameObject Off(string name)
     {
