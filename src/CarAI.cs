@@ -234,7 +234,8 @@ public class CarAI : MonoBehaviour {
 
     /// <summary>
     /// Picks one of three lanes at random and spawns only if that lane's trigger says it is free.
-    /// The timer starts whatever happens, and it clears newtrafic, so the next frame tries again.
+    /// The timer starts only after a spawn and clears newtrafic; while the lane is blocked the next
+    /// frame tries again.
     /// </summary>
     public void trafic_instanshhate()
     {
@@ -262,8 +263,8 @@ public class CarAI : MonoBehaviour {
             newtrafic = true;   
         }
 
-        
-        StartCoroutine(trafic_instsnshate(sec));
+        if (newtrafic)
+            StartCoroutine(trafic_instsnshate(sec));
     }
     IEnumerator trafic_instsnshate(float sec)
     {

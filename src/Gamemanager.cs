@@ -246,6 +246,7 @@ public class Gamemanager : MonoBehaviour {
         panal_pause.SetActive(true);
         truck.psusepress = true;
         Time.timeScale = 0;
+        escape = true;
     }
     public void Resume()
     {
@@ -257,6 +258,7 @@ public class Gamemanager : MonoBehaviour {
         Time.timeScale = 1;
         truck.psusepress = false;
         truck.speed = speed_1;
+        escape = false;
     }
     
       void truckActive(){

@@ -169,7 +169,8 @@ public class JobTests
         Run(11.8);
         Assert.Equal(1, Play.Spawned("Bomb"));
         var trafic = Play.Copies("trafic").Skip(before).ToList();
-        Assert.NotEmpty(trafic);
+        // Tries into a blocked lane start no timer, so the freed lane still gets one car per 3 s.
+        Assert.InRange(trafic.Count, 1, 4);
         Assert.All(trafic, car => Assert.Equal(truck.target[2].position.x, car.transform.position.x));
         Run(0.3);
         Assert.Equal(2, Play.Spawned("Bomb"));
