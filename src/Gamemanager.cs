@@ -61,11 +61,9 @@ public class Gamemanager : MonoBehaviour {
             {
                 if(!escape){
                 pause();
-                escape = true;
                 }
                 else{
                     Resume();
-                    escape = false;
                 }
 
             }
