@@ -153,8 +153,7 @@ public class CarAI : MonoBehaviour {
         }
 
         // The dial shows speed times 50, so the default Maxspeed of 10 reads as 500.
-        int cn = Mathf.RoundToInt(speed * 50);
-        acclaration_12.text = cn.ToString();
+        acclaration_12.text = Mathf.RoundToInt(speed * 50).ToString();
 
         if (!psusepress && !gameover && speed > 0f) {
 
