@@ -263,9 +263,9 @@ public class CarAI : MonoBehaviour {
         }
 
         if (newtrafic)
-            StartCoroutine(trafic_instsnshate(sec));
+            StartCoroutine(trafic_time(sec));
     }
-    IEnumerator trafic_instsnshate(float sec)
+    IEnumerator trafic_time(float sec)
     {
         yield return new WaitForSeconds(sec);
         newtrafic = false;
