@@ -58,7 +58,7 @@ public class CarAI : MonoBehaviour {
     private bool finishline;
 
 
-    private float firstPosition, secomdPosition, difference;
+    private float lastTilt, newTilt, tiltChange;
     private bool coininstance, bombinstance;
     [HideInInspector]
     public bool gamecompleat;
@@ -292,14 +292,14 @@ public class CarAI : MonoBehaviour {
     /// </summary>
     void steringRoutation(){
 
-        	secomdPosition = Input.acceleration.x;
-			difference =  secomdPosition - firstPosition;
-			firstPosition = secomdPosition;
-			if (difference > 0.005f)
+        	newTilt = Input.acceleration.x;
+			tiltChange =  newTilt - lastTilt;
+			lastTilt = newTilt;
+			if (tiltChange > 0.005f)
 			{
 				steering[sA].transform.rotation = transform.rotation * Quaternion.Euler(0, 0, -Input.acceleration.x * max_sreering);
 			}
-			if (difference < -0.005f)
+			if (tiltChange < -0.005f)
 			{
 	           steering[sA].transform.rotation = transform.rotation * Quaternion.Euler(0, 0, -Input.acceleration.x * max_sreering);
 			}
