@@ -32,11 +32,11 @@ public class Gamemanager : MonoBehaviour {
     private bool game_over;
     private int level_count;
     private bool adnative, adrand,nextadd, restartadd, next_level, restart_levelboo, soundCrash;
-    private float speed_1;
+    private float pause_speed;
     [HideInInspector]
     public int steringActive;
     private bool acclerator_dwn_press;
-    private bool volume_1;
+    private bool volume_reset;
     private int scorepoint;
 
     void Start () {
@@ -73,9 +73,9 @@ public class Gamemanager : MonoBehaviour {
         // pitch and volume back, and the flag stops it from starting twice.
         hit_sound.pitch += 0.005f;
         hit_sound.volume = 1;
-           if(!volume_1 ){
+           if(!volume_reset ){
             StartCoroutine(volume());
-            volume_1 = true;
+            volume_reset = true;
            }
         }
         if (loadingBar.value <= 1 && loading_img.activeSelf)
@@ -237,7 +237,7 @@ public class Gamemanager : MonoBehaviour {
     public void pause()
     {
         // Speed is kept here and put back in Resume, and timeScale 0 freezes the rest.
-        speed_1 = truck.speed;
+        pause_speed = truck.speed;
         truck.speed = 0;
         hit_sound.PlayOneShot(button_sound);
         gamPlay_panal.SetActive(false);
@@ -255,7 +255,7 @@ public class Gamemanager : MonoBehaviour {
         panal_pause.SetActive(false);
         Time.timeScale = 1;
         truck.psusepress = false;
-        truck.speed = speed_1;
+        truck.speed = pause_speed;
         escape = false;
     }
     
@@ -385,7 +385,7 @@ public class Gamemanager : MonoBehaviour {
         yield return new WaitForSeconds(3f);
         hit_sound.pitch = 1;
         hit_sound.volume = 0.5f;
-        volume_1 = false;
+        volume_reset = false;
     }
     /// <summary>
     /// Adds to both this run's score and the saved lifetime total.
